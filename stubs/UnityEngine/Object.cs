@@ -82,7 +82,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source.name);
+            var go = new GameObject(map.Count == 0 ? source.name + "(Clone)" : source.name);
             go.tag = source.tag;
             go.layer = source.layer;
             map[source] = go;
