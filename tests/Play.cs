@@ -6,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public abstract class Play : IDisposable
+public abstract class Play
 {
     protected Play()
     {
@@ -18,8 +18,6 @@ public abstract class Play : IDisposable
         Time.timeScale = 1f;
         Frames(1);
     }
-
-    public void Dispose() { }
 
     // An object at a position, optionally under a parent, on a layer and with a tag.
     protected static GameObject Make(string name, Vector3 position, Transform parent = null, int layer = 0, string tag = "Untagged")

@@ -96,7 +96,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public class Physics
@@ -137,7 +136,7 @@ namespace UnityEngine
                 if (!Slab(origin, d, c.Min - grow, c.Max + grow, out float t, out Vector3 normal) || t > maxDistance || t >= best)
                     continue;
                 best = t;
-                hitInfo = new RaycastHit { collider = c, point = origin + d * t, normal = normal, distance = t };
+                hitInfo = new RaycastHit { collider = c, point = origin + d * t, normal = normal };
             }
             return hitInfo.collider != null;
         }
