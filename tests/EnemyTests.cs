@@ -121,6 +121,18 @@ public class EnemyTests : Play
     }
 
     [Fact]
+    public void AKillInALaterSceneAddsToTheXPKeptFromTheFirst()
+    {
+        Body(0, 1);
+        var kept = hp.xP;
+        UnityEngine.SceneManagement.SceneManager.LoadScene(1);
+        Body(0, 1);
+        Frames(1);
+        hp.TakeDamage(100);
+        Assert.Equal((21, 21), (kept.currentXP, PlayerPrefs.GetInt("PLAYER_XP")));
+    }
+
+    [Fact]
     public void SpiderPatrolsBetweenItsPointsIgnoringAPlayerOutsideThem()
     {
         var s = Spider(Player(4), 0, -3, 3);

@@ -81,6 +81,10 @@ public class PlayerTests : Play
         h.controller.MobileJump();
         Frames(5);
         Assert.True(At(h).y > 0.5f);
+        Seconds(1);
+        h.controller.MobileJump();
+        Seconds(2);
+        Assert.True(At(h).y < 0.1f);
         h.sword.SwordDraw_Event();
         Tap(KeyCode.Mouse0);
         Assert.Equal(0, h.animator.TriggerCount("Attack"));
@@ -89,13 +93,13 @@ public class PlayerTests : Play
     }
 
     [Fact]
-    public void OnlyTwoJumpsInTheAirThenLandingLocksMovement()
+    public void OnlyTwoJumpsFromTheGroundThenLandingLocksMovement()
     {
         var h = Player();
         Frames(1);
-        h.go.transform.position = new Vector3(0, 3, 0);
         Tap(KeyCode.Space);
         Tap(KeyCode.Space);
+        Assert.Equal(1, h.animator.TriggerCount("DoubleJump"));
         Tap(KeyCode.Space);
         Assert.Equal(1, h.animator.TriggerCount("DoubleJump"));
         Seconds(1.5f);

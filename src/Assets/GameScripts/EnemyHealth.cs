@@ -72,7 +72,7 @@ public class EnemyHealth : MonoBehaviour
     {
         isDie = true;
         animator.SetTrigger("Die");
-        xP.AddXP(xpValue);
+        (xP != null ? xP : XP.Instance).AddXP(xpValue);
         Debug.Log("🕷️ Spider DIED");
 
     }

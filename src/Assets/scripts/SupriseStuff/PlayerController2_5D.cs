@@ -103,6 +103,7 @@ public class PlayerController2_5D : MonoBehaviour
         HandleLanding();
         Move();
         Jump();
+        mobileJumpPressed = false;
         ApplyGravity();
         UpdateAnimator();
         KeepModelCentered();
@@ -241,7 +242,7 @@ public class PlayerController2_5D : MonoBehaviour
             groundDistance,
             groundMask
         );
-        if (isGrounded)
+        if (isGrounded && velocity.y < 0)
             jumpCount = 0;
     }
 
