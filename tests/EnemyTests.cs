@@ -253,7 +253,7 @@ public class EnemyTests : Play
     }
 
     [Fact]
-    public void BossGrowsAtHalfHealthAndThrowsBallsOnlyWhileThePlayerIsAbove()
+    public void BossGrowsAtHalfHealthThrowsBallsOnlyWhileThePlayerIsAboveAndKeepsItsDistance()
     {
         var p = Player();
         Ground(5, 8, 2);
@@ -282,5 +282,8 @@ public class EnemyTests : Play
         Assert.True(!ball);
         Seconds(4.1f);
         Assert.Equal(1, anim.TriggerCount("Throw"));
+        At(p, X(b) - 2);
+        Seconds(1);
+        Assert.InRange(X(b) - X(p.health), 2.5f, 4f);
     }
 }

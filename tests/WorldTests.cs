@@ -139,17 +139,20 @@ public class WorldTests : Play
     }
 
     [Fact]
-    public void MobileGateSwapsToHandAndOpensOnHandClick()
+    public void MobileGateSwapsToHandAndOpensOnHandClickForOneKey()
     {
         var h = Player(0, true);
-        h.keys.AddKey(1);
+        h.keys.AddKey(2);
         var g = MakeGate(1);
         Frames(1);
         Assert.True(h.mobile.handButton.activeSelf);
         Assert.False(g.interactText.activeSelf);
         h.mobile.handButton.GetComponent<Button>().onClick.Invoke();
+        Frames(1);
+        h.mobile.handButton.GetComponent<Button>().onClick.Invoke();
         Seconds(4);
         Assert.Equal(3f, g.gate.position.y);
+        Assert.Equal(1, h.keys.currentKeys);
         Assert.False(h.mobile.handButton.activeSelf);
         Assert.True(h.mobile.swordButton.activeSelf);
     }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's navigation, written for this project: the world is walkable everywhere,
-// and an agent walks straight toward its destination.
+// and an agent walks straight toward its destination at its own height, as on a flat mesh.
 namespace UnityEngine.AI
 {
     public struct NavMeshHit
@@ -48,6 +48,7 @@ namespace UnityEngine.AI
         {
             if (!hasPath || deltaTime <= 0f) return;
             Vector3 toGo = destination - transform.position;
+            toGo.y = 0f;
             float step = speed * deltaTime;
             Vector3 move = toGo.magnitude <= step ? toGo : toGo.normalized * step;
             transform.position += move;

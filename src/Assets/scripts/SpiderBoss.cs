@@ -130,7 +130,7 @@ public class SpiderBoss : MonoBehaviour
             HandleStageTwoAttacks(distance);
         }
 
-        if (!isThrowing)
+        if (!isThrowing && !(stageTwoStarted && distance < maintainDistance))
         {
             if (distance <= detectRange)
                 ChasePlayer(distance);

@@ -152,7 +152,7 @@ public class Gate : MonoBehaviour
 
     public void TryOpenGate()
     {
-        if (isOpen) return;
+        if (isOpen || isOpening) return;
         if (keyInventory == null) return;
 
         if (keyInventory.UseKey(keyRequired))
